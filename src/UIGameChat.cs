@@ -253,8 +253,8 @@ public class UIGameChat : MonoBehaviour
 					{
 						GamePlayer gp = GamePlayer.Find(rest);
 
-						rest = "[Region " + TNManager.channelID + "]: " + rest;
 						rest = (gp != null) ? gp.name + " (" + gp.steamID + ")" : rest;
+						rest = "[Region " + TNManager.channelID + "]: " + rest;
 
 						GameConfig.instance.tno.Send("Report", Target.Admin, TNManager.playerName, rest);
 						TNManager.Log("REPORT: " + rest);
@@ -361,6 +361,7 @@ public class UIGameChat : MonoBehaviour
 
 						if (args.Length == 2)
 						{
+							args[1] = args[1].Trim();
 							GameTools.ReplaceLinks(ref args[1]);
 
 							if (MyPlayer.factionID == 0 || MyPlayer.GetOption("pirateSpeak", false) || TNManager.GetServerOption<bool>("pirateSpeak"))
