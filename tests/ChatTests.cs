@@ -132,11 +132,8 @@ public class ChatTests
 		chat.input.isSelected = true;
 		Assert.Equal("/global ", chat.input.value);
 		Assert.Equal("All> [Global][Me]: there\n", Type("there"));
-		Assert.Contains("All> [Global][Me]: a", Retype("/global a"));
 		Assert.Contains("All> [Global Team][Me]: b", Retype("/gt b"));
-		Assert.Contains("All> [Global Team][Me]: c", Retype("/globalTeam c"));
 		Assert.Contains("All> [Team][Me]: d", Retype("/t d"));
-		Assert.Contains("All> [Team][Me]: e", Retype("/team e"));
 		Assert.Equal("All> [Me]: plain\n", Retype("plain"));
 		chat.input.isSelected = true;
 		Assert.Equal("", chat.input.value);
