@@ -28,7 +28,7 @@ namespace UnityEngine
 
 		public T GetComponent<T> () where T : class { return gameObject.GetComponent<T>(); }
 
-		internal void Call (string method, object[] args)
+		internal void Call (string method, params object[] args)
 		{
 			MethodInfo mi = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			if (mi != null) mi.Invoke(this, args);
@@ -46,7 +46,7 @@ namespace UnityEngine
 		/// The stand-in has no clock to wait on: the method runs at once.
 		/// </summary>
 
-		public void Invoke (string method, float delay) { Call(method, new object[0]); }
+		public void Invoke (string method, float delay) { Call(method); }
 	}
 
 	public class GameObject : Object
@@ -79,15 +79,15 @@ namespace UnityEngine
 		{
 			bool now = activeInHierarchy;
 			if (now == was) return;
-			foreach (Component c in mComponents.ToArray()) if (now) Enable(c); else c.Call("OnDisable", new object[0]);
+			foreach (Component c in mComponents.ToArray()) if (now) Enable(c); else c.Call("OnDisable");
 			foreach (GameObject go in mLive.ToArray()) if (go.transform.parent == transform) go.Changed(go.mActive && was);
 		}
 
 		static void Enable (Component c)
 		{
-			if (!c.mAwake) { c.mAwake = true; c.Call("Awake", new object[0]); }
-			c.Call("OnEnable", new object[0]);
-			if (!c.mStarted) { c.mStarted = true; c.Call("Start", new object[0]); }
+			if (!c.mAwake) { c.mAwake = true; c.Call("Awake"); }
+			c.Call("OnEnable");
+			if (!c.mStarted) { c.mStarted = true; c.Call("Start"); }
 		}
 
 		/// <summary>
@@ -97,7 +97,7 @@ namespace UnityEngine
 		internal void Remove (Component c)
 		{
 			if (c == null) { SetActive(false); mLive.Remove(this); }
-			else if (mComponents.Remove(c) && activeInHierarchy) c.Call("OnDisable", new object[0]);
+			else if (mComponents.Remove(c) && activeInHierarchy) c.Call("OnDisable");
 		}
 
 		public T AddComponent<T> () where T : Component, new()
