@@ -23,13 +23,13 @@ public class UIGameWindow : MonoBehaviour
 
 	static public void ShowWho (string name)
 	{
-		TNet.List<GamePlayer> found = new TNet.List<GamePlayer>();
-		if (name != null) found.AddRange(GamePlayer.list.FindAll(p => p.name.IndexOf(name, System.StringComparison.OrdinalIgnoreCase) != -1));
+		System.Collections.Generic.List<GamePlayer> found = GamePlayer.list.FindAll(p => name != null &&
+			p.name.IndexOf(name, System.StringComparison.OrdinalIgnoreCase) != -1);
 
-		for (int i = 0; i < found.size; ++i)
+		for (int i = 0; i < found.Count; ++i)
 		{
 			UIGameChat.AddCurrent(found[i].name + " [Region " + TNManager.channelID + "]", Color.yellow);
 		}
-		UIGameChat.AddCurrent(Localization.Format("Who X", found.size), Color.yellow);
+		UIGameChat.AddCurrent(Localization.Format("Who X", found.Count), Color.yellow);
 	}
 }
