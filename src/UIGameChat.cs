@@ -139,8 +139,8 @@ public class UIGameChat : MonoBehaviour
 
 				if (args.Length == 2)
 				{
-					string cmd = (args[0].Trim());
-					string rest = (args[1].Trim());
+					string cmd = args[0].Trim();
+					string rest = args[1].Trim();
 
 					if (cmd == "g" || cmd == "global")
 					{
@@ -285,7 +285,7 @@ public class UIGameChat : MonoBehaviour
 							if (gp != null)
 							{
 								// Have the server add the player to the ban list
-								w.Write((int)0);
+								w.Write(0);
 								w.Write(gp.steamID);
 								TNManager.EndSend();
 
@@ -298,7 +298,7 @@ public class UIGameChat : MonoBehaviour
 							}
 							else
 							{
-								w.Write((int)0);
+								w.Write(0);
 								w.Write(rest);
 								TNManager.EndSend();
 								AddCurrent("Banning " + rest, Color.yellow);
@@ -331,7 +331,7 @@ public class UIGameChat : MonoBehaviour
 
 							if (player != null)
 							{
-								player.tno.Send("RenameSelf", player.netPlayer.id, new object[1] { "WSS " + GameConfig.GenerateRandomName(null) });
+								player.tno.Send("RenameSelf", player.netPlayer.id, "WSS " + GameConfig.GenerateRandomName(null));
 							}
 						}
 					}
