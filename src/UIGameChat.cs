@@ -566,7 +566,7 @@ public class UIGameChat : MonoBehaviour
 				}
 				else if (TNManager.isAdmin && text == "log")
 				{
-					BinaryWriter writer = TNManager.BeginSend(Packet.RequestLogPlayers);
+					TNManager.BeginSend(Packet.RequestLogPlayers);
 					TNManager.EndSend();
 				}
 				else if (text == "info")
@@ -650,7 +650,7 @@ public class UIGameChat : MonoBehaviour
 				}
 				else if (TNManager.isAdmin && text == "reloadServerData")
 				{
-					BinaryWriter writer = TNManager.BeginSend(Packet.RequestReloadServerData);
+					TNManager.BeginSend(Packet.RequestReloadServerData);
 					TNManager.EndSend();
 				}
 				else if (text == "rep" || text == "reputation")
